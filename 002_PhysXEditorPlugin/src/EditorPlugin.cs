@@ -47,7 +47,7 @@ namespace PhysXEditorPlugin
             // Builds an NUnit suite from this assembly so the plug-in's tests show up in the
             // editor's test manager.
             TestSuiteBuilder builder = new TestSuiteBuilder();
-            TestSuite suite = builder.Build(typeof(EditorPlugin).Assembly.FullName);
+            TestSuite suite = builder.Build(new TestPackage(typeof(EditorPlugin).Assembly.Location));
             TestManager.TestSuites.Add(suite);
 
             return true;

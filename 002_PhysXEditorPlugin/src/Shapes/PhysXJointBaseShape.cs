@@ -262,9 +262,8 @@ namespace PhysXEditorPlugin.Shapes
         protected PhysXJointBaseShape(SerializationInfo info, StreamingContext context)
 			: base(info, context)
 		{
-			// This hint is added only on deserialization and cloning, never in the public
-			// constructor.
-			AddHint(HintFlags_e.EXCLUDE_FROM_LAYERS);
+			// Single selected only (no multiselection for shape instances with the same unique name)
+			AddHint(HintFlags_e.INDIVIDUAL_SELECTION);
 
             _jointType = (PhysXJointType_e) info.GetValue("_jointType", typeof(PhysXJointType_e));
             _typeProperties = (JointStateBase) info.GetValue("_typeProperties", typeof(JointStateBase));
@@ -320,7 +319,7 @@ namespace PhysXEditorPlugin.Shapes
             else
             {
                 Vector3F pos = anchor.Position;
-                EngineJoint.AddWorldActor(anchor.UniqueID, anchor);
+                EngineJoint.AddWorldActor(anchor.UniqueID, ref pos);
             }
         }
 
