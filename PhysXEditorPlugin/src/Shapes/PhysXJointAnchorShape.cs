@@ -154,8 +154,7 @@ namespace PhysXEditorPlugin.Shapes
 
         public override ShapeBase Clone()
         {
-            PhysXJointAnchorShape newShape = (PhysXJointAnchorShape)base.Clone();
-            return newShape;
+            return base.Clone();
         }
 
         public override void CreateAllLinks()

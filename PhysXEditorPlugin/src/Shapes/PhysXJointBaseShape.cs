@@ -166,7 +166,7 @@ namespace PhysXEditorPlugin.Shapes
 
         protected const string CAT_JOINTTYPE = "Joint Type";
         protected const int CATORDER_JOINTTYPE = 5;
-        public const int LAST_CATEGORY_ORDER_ID = 5;
+        public const int LAST_CATEGORY_ORDER_ID = CATORDER_JOINTTYPE;
 
         PhysXJointType_e _jointType;
         [SortedCategory(CAT_JOINTTYPE, CATORDER_JOINTTYPE), DependentProperties(new string[] { "TypeProperties" })]
@@ -339,8 +339,7 @@ namespace PhysXEditorPlugin.Shapes
 
         private PhysXJointAnchorShape GetAnchorFromLink(ShapeLink linkTarget)
         {
-            var anchor = linkTarget.OwnerShape as PhysXJointAnchorShape;
-            return anchor;
+            return linkTarget.OwnerShape as PhysXJointAnchorShape;
         }
 
         private VisionManaged.EngineInstanceEntity GetEntityFromAnchor(PhysXJointAnchorShape anchorShape)
@@ -351,11 +350,7 @@ namespace PhysXEditorPlugin.Shapes
             if (anchorEntity == null)
                 return null;
 
-            var entityInstance = anchorEntity._engineInstance as VisionManaged.EngineInstanceEntity;
-            if (entityInstance == null)
-                return null;
-
-            return entityInstance;
+            return anchorEntity._engineInstance as VisionManaged.EngineInstanceEntity;
         }
         #endregion
 
