@@ -18,7 +18,7 @@ using VisionEditorPlugin.Shapes;
 namespace PhysXEditorPlugin.Tests {
 
     /// <summary>
-    /// The plug-in's jobs, each through the editor's way in: the creators that InitPluginModule
+    /// What the plug-in does, each through the editor's way in: the creators that InitPluginModule
     /// registers, the scene, the link action and the property-changed event.
     /// </summary>
     [TestFixture]
